@@ -13,13 +13,12 @@ namespace Meldator.NeoRetroBox
         /// </summary>
         public static void Push(ulong value, ref ulong packed, byte bits)
         {
-            // With bits equal to 64 the C# shift count wraps to 0, making the mask 0 and dropping
-            // the value.
-            var mask = ((ulong)1 << bits) - 1;
+            // C# takes a shift by 64 as a shift by 0, so a 64-bit field is taken whole.
+            var mask = bits >= 64 ? ulong.MaxValue : ((ulong)1 << bits) - 1;
             var masked = value & mask;
             // The last value pushed sits in the lowest bits, so pops must run in reverse push
             // order.
-            packed = (packed << bits) | masked;
+            packed = bits >= 64 ? masked : (packed << bits) | masked;
         }
 
         public static void Push(bool value, ref ulong packed, byte bits = 1)
@@ -42,9 +41,9 @@ namespace Meldator.NeoRetroBox
         /// </summary>
         public static ulong PopUInt64(ref ulong packed, byte bits)
         {
-            var mask = ((ulong)1 << bits) - 1;
+            var mask = bits >= 64 ? ulong.MaxValue : ((ulong)1 << bits) - 1;
             var masked = (ulong)packed & mask;
-            packed = packed >> bits;
+            packed = bits >= 64 ? 0 : packed >> bits;
             return masked;
         }
 

@@ -170,8 +170,7 @@ namespace Meldator.NeoRetroBox
         this.shouldSwapToDebugNextFrame = false;
       }
 
-      // With an empty instruction list this is -1, and the indexing below would fail while
-      // debugging is active.
+      // With an empty instruction list this is -1, and there is no instruction to show.
       int maxSelectable = this.gameData.frameBuffer.instructions.Count - 1;
       if (!previouslyOverriden && debugOverrideActive)
       {
@@ -182,7 +181,7 @@ namespace Meldator.NeoRetroBox
       // The slider returns a float, so it is floored and clamped to a valid index.
       int currentSelectedInstruction = Mathf.Clamp(Mathf.FloorToInt(debugOverrideInstruction), 0, maxSelectable);
 
-      if (debugOverrideActive)
+      if (debugOverrideActive && maxSelectable >= 0)
       {
         debugOverrideInstruction = GUILayout.HorizontalSlider(debugOverrideInstruction, 0, maxSelectable);
         Instruction i = gameData.frameBuffer.instructions[currentSelectedInstruction];
@@ -200,8 +199,9 @@ namespace Meldator.NeoRetroBox
       }
 
       gameData.debugOverride = debugOverrideActive;
-      // Instructions 0 through the selected one are drawn, which is why one is added here.
-      gameData.debugOverrideInstructionCount = currentSelectedInstruction + 1;
+      // Instructions 0 through the selected one are drawn, which is why one is added here; with
+      // no instruction, none.
+      gameData.debugOverrideInstructionCount = Mathf.Min(currentSelectedInstruction + 1, maxSelectable + 1);
       GUILayout.EndArea();
     }
 

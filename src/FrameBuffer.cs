@@ -242,14 +242,15 @@ namespace Meldator.NeoRetroBox
 		}
 
 		/// <summary>
-		/// A positive shadow offset moves the origin by that offset, and the size always grows by
-		/// its absolute value. For example, shadow (2,-1) on 8x8 at (0,0) gives 10x9 at (2,0).
+		/// A negative shadow offset moves the origin by that offset, and the size always grows by
+		/// its absolute value, so the box holds the text and its shadow. For example, shadow (2,-1)
+		/// on 8x8 at (0,0) gives 10x9 at (0,-1).
 		/// </summary>
 		public Rect GetBounds(float drawX, float drawY, float width, float height, float shadowX, float shadowY)
 		{
 			return new Rect(
-				drawX + Mathf.Max( 0, shadowX ) - cameraX,
-				drawY + Mathf.Max( 0, shadowY ) - cameraY,
+				drawX + Mathf.Min( 0, shadowX ) - cameraX,
+				drawY + Mathf.Min( 0, shadowY ) - cameraY,
 				width + Mathf.Abs( shadowX ),
 				height + Mathf.Abs( shadowY )
 			);

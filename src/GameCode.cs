@@ -347,7 +347,7 @@ namespace Meldator.NeoRetroBox
             int spriteIdCount = 0;
 
             // These start at the extremes so the first visible tile sets them. If no tile is
-            // visible they stay there, and the column and row counts come out negative.
+            // visible they stay there, and nothing is drawn.
             int startDrawingXIndex = int.MaxValue;
             int startDrawingYIndex = int.MaxValue;
             int endDrawingXIndex = int.MinValue;
@@ -397,6 +397,9 @@ namespace Meldator.NeoRetroBox
                     }
                 }
             }
+
+            if (spriteIdCount == 0)
+                return;
 
             // Counts are inclusive, so tiles 2 to 5 give 4 columns.
             int numColumns = endDrawingXIndex - startDrawingXIndex + 1;

@@ -76,9 +76,10 @@ namespace Meldator.NeoRetroBox
                 return;
             }
 
-            // The network controller decides each tick, overwriting the serialized runMode; it
-            // must be set unless debugOverride is on.
-            game.runMode = game.networkCommunicationController.IsLocalWriting ? GameData.RunMode.LocalControl : GameData.RunMode.RemoteControl;
+            // The network controller, when there is one, decides each tick, overwriting the
+            // serialized runMode; without one the serialized runMode stands.
+            if (game.networkCommunicationController != null)
+                game.runMode = game.networkCommunicationController.IsLocalWriting ? GameData.RunMode.LocalControl : GameData.RunMode.RemoteControl;
             switch (game.runMode)
             {
                 case GameData.RunMode.LocalControl:

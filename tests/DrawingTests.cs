@@ -143,6 +143,15 @@ namespace Meldator.NeoRetroBox.Tests
         }
 
         [Fact]
+        public void ShadowedTextIsCulledByTheBoxThatHoldsTextAndShadow()
+        {
+            var scene = new TestScene().Start();
+            scene.Draw(g => { g.Cls(0); g.PrintShadow("A", 127, 0, 7, 8, 2, 0); });
+
+            Assert.Equal(Color(7), scene.Pixel(127, 0));
+        }
+
+        [Fact]
         public void TextIsFilteredToTheFontAndCut()
         {
             FontData font = CreateContent().fonts[0].fontData;
