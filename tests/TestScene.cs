@@ -1,5 +1,9 @@
 using System;
 using UnityEngine;
+using Xunit;
+
+// The engine's stand-in keeps its time, input and GUI in statics, as Unity does.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Meldator.NeoRetroBox.Tests
 {
