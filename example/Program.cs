@@ -9,8 +9,8 @@ namespace Meldator.NeoRetroBox.Example
 {
     /// <summary>
     /// Plays the engine's part: builds the scene in code, runs the engine's loop for a fixed
-    /// number of frames on the stand-ins, then writes the screen to screen.png and prints what
-    /// the run did.
+    /// number of frames on the stand-ins, then writes the screens to screen.png and
+    /// screen-reader.png and prints what the run did.
     /// </summary>
     public static class Program
     {
@@ -18,21 +18,26 @@ namespace Meldator.NeoRetroBox.Example
 
         public static void Main()
         {
-            var gameObject = new GameObject("ExampleGame");
-            ExampleGameData gameData = gameObject.AddComponent<ExampleGameData>();
-            gameData.content = ExampleContent.Create();
-            gameData.screenRenderer = gameObject.AddComponent<Renderer>();
-            gameData.audioData = gameObject.AddComponent<AudioData>();
-            gameData.audioData.sfxSource = gameObject.AddComponent<AudioSource>();
-            gameData.audioData.musicSource = gameObject.AddComponent<AudioSource>();
-            gameData.networkData = gameObject.AddComponent<NetworkData>();
-            gameData.networkCommunicationController = gameObject.AddComponent<OfflineNetworkCommunicationController>();
+            // The writer runs the game; the reader, on the same content, shows the writer's frames
+            // rebuilt from the bytes that the linked controllers carry, several frames a send.
+            GameContent content = ExampleContent.Create();
+            ExampleGameData gameData = CreateGame("ExampleGame", content);
+            ExampleGameData readerData = CreateGame("ExampleReader", content);
+            var writerLink = gameData.gameObject.AddComponent<LinkedNetworkCommunicationController>();
+            var readerLink = readerData.gameObject.AddComponent<LinkedNetworkCommunicationController>();
+            writerLink.isWriter = true;
+            writerLink.peer = readerLink;
+            readerLink.peer = writerLink;
+            gameData.networkCommunicationController = writerLink;
+            readerData.networkCommunicationController = readerLink;
+            gameData.networkData.syncMethod = NetworkSyncMethod.Quality;
+            gameData.networkData.sendRateLimit = 0.15f;
             gameData.debugForceFrameBufferThroughNetwork = true;
-            gameObject.AddComponent<FrameBudgetWidget>();
+            gameData.gameObject.AddComponent<FrameBudgetWidget>();
 
             var handlerObject = new GameObject("GameHandler");
-            handlerObject.AddComponent<StandaloneGameHandlerController>().games = new GameData[] { gameData };
-            GameObject[] scene = { gameObject, handlerObject };
+            handlerObject.AddComponent<StandaloneGameHandlerController>().games = new GameData[] { gameData, readerData };
+            GameObject[] scene = { gameData.gameObject, readerData.gameObject, handlerObject };
 
             Send(scene, "Awake");
             Send(scene, "Start");
@@ -49,15 +54,30 @@ namespace Meldator.NeoRetroBox.Example
             }
 
             WritePng("screen.png", gameData.screenRenderer);
+            WritePng("screen-reader.png", readerData.screenRenderer);
             Console.WriteLine($"Frames run: {gameData.framesExecuted}");
             Console.WriteLine($"Instructions in the last frame: {gameData.frameBuffer.InstructionCount}");
             Console.WriteLine($"Frame budget widget: {string.Join(" | ", GUILayout.shownText)}");
             Console.WriteLine($"Sounds played: {string.Join(", ", gameData.audioData.sfxSource.played.ConvertAll(clip => clip.name))}");
             Console.WriteLine($"Music played: {string.Join(", ", gameData.audioData.musicSource.played.ConvertAll(clip => clip.name))}");
             Console.WriteLine($"Runs (DGet): {gameData.gameCode.Runs}");
-            Console.WriteLine("Screen written to screen.png");
+            Console.WriteLine($"Frames the reader got in the last send: {readerData.networkSerializationController.readMessageCount}");
+            Console.WriteLine("Screens written to screen.png (writer) and screen-reader.png (reader)");
 
             Send(scene, "OnDestroy");
+        }
+
+        private static ExampleGameData CreateGame(string name, GameContent content)
+        {
+            var gameObject = new GameObject(name);
+            ExampleGameData gameData = gameObject.AddComponent<ExampleGameData>();
+            gameData.content = content;
+            gameData.screenRenderer = gameObject.AddComponent<Renderer>();
+            gameData.audioData = gameObject.AddComponent<AudioData>();
+            gameData.audioData.sfxSource = gameObject.AddComponent<AudioSource>();
+            gameData.audioData.musicSource = gameObject.AddComponent<AudioSource>();
+            gameData.networkData = gameObject.AddComponent<NetworkData>();
+            return gameData;
         }
 
         private static void Send(GameObject[] scene, string message)
