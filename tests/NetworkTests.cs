@@ -87,6 +87,22 @@ namespace Meldator.NeoRetroBox.Tests
             Assert.Equal(12, serializer.GetByteArrayForFrame(0).bytes[1]);
         }
 
+        [Fact]
+        public void DebugForcedFramesAreDrawnFromTheirOwnBytes()
+        {
+            var scene = new TestScene();
+            scene.gameData.debugForceFrameBufferThroughNetwork = true;
+            scene.Start();
+            scene.Game.MSet(0, 0, 2);
+            scene.Draw(g => { g.Cls(1); g.Map(); });
+
+            // Map() queues its 4096-byte scratch array; read back from bytes, it holds the drawn tiles only.
+            var map = (DrawMapInstruction)scene.gameData.frameBuffer.instructions[1];
+            Assert.Equal(map.width * map.height, map.spriteIds.Length);
+            Assert.Equal(Color(3), scene.Pixel(0, 0));
+            Assert.Equal(2 + 5 + map.spriteIds.Length, scene.gameData.networkSerializationController.TotalByteCount);
+        }
+
         public static IEnumerable<object[]> EveryLayout()
         {
             object[] Case(Instruction instruction, InstructionCompression compression) => new object[] { instruction, compression };

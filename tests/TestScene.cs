@@ -42,6 +42,17 @@ namespace Meldator.NeoRetroBox.Tests
         public void PrintO(string text, float x, float y, int color, int outlineColor = 0) => base.PrintO(text, x, y, color, outlineColor);
         public new void Map() => base.Map();
         public new void EnableDrawRateLimit(int fps) => base.EnableDrawRateLimit(fps);
+        public new void DisableDrawRateLimit() => base.DisableDrawRateLimit();
+    }
+
+    /// <summary>
+    /// The host's cull and texture hooks, set by the test.
+    /// </summary>
+    public class HostHooks : IGameCullDraw, IGameFilteredTexture
+    {
+        public bool CanDraw { get; set; } = true;
+        public bool UseFilteredTexture { get; set; }
+        public bool SupportsFullScaleMipMapTexture { get; set; }
     }
 
     public class TestGameData : GameData<TestGame>
@@ -145,6 +156,25 @@ namespace Meldator.NeoRetroBox.Tests
         public Color32 Pixel(int x, int y)
         {
             return ReadScreen(this.gameData.screenRenderer)[y * 128 + x];
+        }
+
+        /// <summary>
+        /// What the run writes to the console, as Debug does.
+        /// </summary>
+        public static string Console(Action run)
+        {
+            var output = new System.IO.StringWriter();
+            System.IO.TextWriter console = System.Console.Out;
+            System.Console.SetOut(output);
+            try
+            {
+                run();
+            }
+            finally
+            {
+                System.Console.SetOut(console);
+            }
+            return output.ToString();
         }
 
         public static Color32[] ReadScreen(Renderer renderer)
