@@ -17,14 +17,16 @@ namespace Meldator.NeoRetroBox.Tests
             return new[] { writer, reader };
         }
 
-        [Fact]
-        public void TheReaderShowsTheWritersFramesRebuiltFromBytes()
+        [Theory]
+        [InlineData(NetworkSyncMethod.Quality, 2)]
+        [InlineData(NetworkSyncMethod.Performance, 1)]
+        public void TheReaderShowsTheWritersFramesRebuiltFromBytes(NetworkSyncMethod syncMethod, int framesInOneSend)
         {
             LinkedNetworkCommunicationController[] link = LinkedPair();
             GameContent content = CreateContent();
             var writer = new TestScene(content, link[0]);
             var reader = new TestScene(content, link[1]);
-            writer.gameData.networkData.syncMethod = NetworkSyncMethod.Quality;
+            writer.gameData.networkData.syncMethod = syncMethod;
             writer.gameData.networkData.sendRateLimit = 0.1f;
             writer.handler = reader.handler = new GameHandler(new[]
             {
@@ -51,7 +53,7 @@ namespace Meldator.NeoRetroBox.Tests
             }
 
             Assert.Equal(GameData.RunMode.RemoteControl, reader.gameData.runMode);
-            Assert.InRange(mostFramesInOneSend, 2, Constants.MAX_FRAMEBUFFER_SEND_COUNT);
+            Assert.InRange(mostFramesInOneSend, framesInOneSend, syncMethod == NetworkSyncMethod.Quality ? Constants.MAX_FRAMEBUFFER_SEND_COUNT : 1);
             Assert.Equal(Color(2), reader.Pixel(0, 0));
             Assert.Equal(ReadScreen(writer.gameData.screenRenderer), ReadScreen(reader.gameData.screenRenderer));
         }
