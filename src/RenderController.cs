@@ -123,8 +123,6 @@ namespace Meldator.NeoRetroBox
                 case PlaySoundEffectInstruction _:
                 case PlayMusicInstruction _:
                     break;
-                default:
-                    throw new UnsupportedInstructionException(instruction.Type);
             }
         }
 

@@ -175,12 +175,18 @@ namespace Meldator.NeoRetroBox.Tests
         }
 
         [Fact]
-        public void RenderingACustomInstructionIsRefused()
+        public void AFrameWithARegisteredCustomInstructionIsDrawnFromItsBytes()
         {
-            var scene = new TestScene().Start();
-            scene.Draw(g => { });
-            scene.gameData.frameBuffer.AddInstruction(new CustomInstruction());
-            Assert.Throws<UnsupportedInstructionException>(() => scene.gameData.renderController.RenderInstructions(scene.gameData.frameBuffer.instructions));
+            var scene = new TestScene();
+            scene.gameData.debugForceFrameBufferThroughNetwork = true;
+            scene.Start();
+            scene.gameData.frameBuffer.RegisterCustomInstruction<CustomInstruction>(InstructionType.Custom1);
+            var custom = new CustomInstruction();
+            scene.Draw(g => { g.Cls(4); scene.gameData.frameBuffer.AddInstruction(custom); });
+
+            Assert.Equal(Color(4), scene.Pixel(0, 0));
+            Assert.IsType<CustomInstruction>(scene.gameData.frameBuffer.instructions[1]);
+            Assert.NotSame(custom, scene.gameData.frameBuffer.instructions[1]);
         }
     }
 
