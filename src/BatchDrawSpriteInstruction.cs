@@ -155,8 +155,8 @@ namespace Meldator.NeoRetroBox
     }
 
     /// <summary>
-    /// Compares the header fields and the coordinate bytes. A type mismatch returns false before
-    /// the cast, so the cast never yields null there.
+    /// Compares the header fields and the used coordinate bytes. A type mismatch returns false
+    /// before the cast, so the cast never yields null there.
     /// </summary>
     public override bool Matches<TInstruction>(TInstruction otherInstruction)
     {
@@ -172,7 +172,7 @@ namespace Meldator.NeoRetroBox
         && flipX == typedInstruction.flipX
         && flipY == typedInstruction.flipY
         && spriteCount == typedInstruction.spriteCount
-        && drawCoordPairs.SequenceEqual(typedInstruction.drawCoordPairs);
+        && drawCoordPairs.Take(spriteCount * 2).SequenceEqual(typedInstruction.drawCoordPairs.Take(spriteCount * 2));
     }
 
     public int GetSpriteParametersHashCode()

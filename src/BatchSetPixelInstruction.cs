@@ -67,7 +67,7 @@ namespace Meldator.NeoRetroBox
       var typedInstruction = instruction as BatchSetPixelInstruction;
       return pixelCount == typedInstruction.pixelCount
         && color == typedInstruction.color
-        && drawCoordPairs.SequenceEqual(typedInstruction.drawCoordPairs);
+        && drawCoordPairs.Take(pixelCount * 2).SequenceEqual(typedInstruction.drawCoordPairs.Take(pixelCount * 2));
     }
   }
 }

@@ -474,10 +474,16 @@ namespace Meldator.NeoRetroBox
 		{
 			// The all-colors batch takes priority over per-color batches and single pixels. Keys
 			// are screen coordinates without the packing offset, so a pixel set twice keeps only
-			// its last color.
+			// its last color. A pixel off the screen is dropped, as its key would fall in another row.
 			if (batchSetAllPixelsActive)
 			{
-				int hashKey = DrawToScreenX( x ) + DrawToScreenY( y ) * screenData.width;
+				byte screenX = DrawToScreenX( x );
+				byte screenY = DrawToScreenY( y );
+				if (screenX >= screenData.width || screenY >= screenData.height)
+				{
+					return;
+				}
+				int hashKey = screenX + screenY * screenData.width;
 				batchSetPixelAllColors[hashKey] = color;
 				return;
 			}

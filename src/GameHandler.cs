@@ -44,6 +44,12 @@ namespace Meldator.NeoRetroBox
                 game.screenTexture = null;
             }
 
+            if (game.filteredScreenTexture != null)
+            {
+                Object.Destroy(game.filteredScreenTexture);
+                game.filteredScreenTexture = null;
+            }
+
             if (game.screenMaterialPropertyBlock != null)
             {
                 game.screenMaterialPropertyBlock.Clear();

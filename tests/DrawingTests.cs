@@ -118,7 +118,7 @@ namespace Meldator.NeoRetroBox.Tests
                 g.Line(3, 3, 0, 0, 1);
                 g.PSet(10, 0, 2);
                 g.BatchCollectPSet(4); g.PSet(20, 0, 4); g.PSet(21, 0, 4); g.BatchExecutePSet(4);
-                g.BatchCollectPSetAllColors(); g.PSet(30, 0, 5); g.PSet(31, 0, 6); g.BatchExecutePSetAllColors();
+                g.BatchCollectPSetAllColors(); g.PSet(30, 0, 5); g.PSet(31, 0, 6); g.PSet(127.6f, 0, 5); g.BatchExecutePSetAllColors();
                 g.BatchCollectAndExecuteSpr(2); g.Spr(2, 40, 0, 1, 1); g.Spr(2, 50, 0, 1, 1);
                 g.SSpr(60, 0, 4, 0, 4, 4, 8, 8);
                 g.PrintShadow("B", 80, 0, 7, 8, 2, 1);
@@ -131,6 +131,7 @@ namespace Meldator.NeoRetroBox.Tests
             Assert.Equal(Color(4), scene.Pixel(21, 0));
             Assert.Equal(Color(5), scene.Pixel(30, 0));
             Assert.Equal(Color(6), scene.Pixel(31, 0));
+            Assert.Equal(Color(9), scene.Pixel(0, 1));
             Assert.Equal(Color(3), scene.Pixel(40, 0));
             Assert.Equal(Color(3), scene.Pixel(53, 3));
             Assert.Equal(Color(1), scene.Pixel(61, 1));

@@ -108,7 +108,7 @@ namespace Meldator.NeoRetroBox.Tests
         public static IEnumerable<object[]> EveryLayout()
         {
             object[] Case(Instruction instruction, InstructionCompression compression) => new object[] { instruction, compression };
-            ReusableByteArray Coords(params byte[] bytes) { var array = new ReusableByteArray(bytes.Length); foreach (byte b in bytes) array.Add(b); return array; }
+            ReusableByteArray Coords(params byte[] bytes) { var array = new ReusableByteArray(bytes.Length + 2); foreach (byte b in bytes) array.Add(b); return array; }
             var batch = new BatchDrawSpriteInstruction();
             var clear = new ClearInstruction(); clear.SetValues(3);
             var fillRect = new FillRectInstruction(); fillRect.SetValues(1, 2, 3, 4, 5);
