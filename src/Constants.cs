@@ -4,7 +4,7 @@ namespace Meldator.NeoRetroBox
     {
         public const string SCRIPTABLEOBJECT_LOCATION = "Meldator/NeoRetroBox/";
 
-        // This is not hooked up currently, but we need it in the interim
+        // Size of each frame slot in the network serializer's ring
         public const ushort MAX_FRAMEBUFFER_BYTES = 4096;
         /// <summary>
         /// Must agree with the ring size in the serializer, which allocates this many frame

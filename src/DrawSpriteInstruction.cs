@@ -26,7 +26,7 @@ namespace Meldator.NeoRetroBox
             get { return InstructionType.DrawSprite; }
         }
 
-        public void SetValues(ushort spriteId, byte drawX, byte drawY, byte tileWidth = 1, byte tileHeight = 1, bool flipX = false, bool flipY = false)
+        public void SetValues(ushort spriteId, byte drawX, byte drawY, byte tileWidth = Constants.SPRITE_DEFAULT_TILE_WIDTH, byte tileHeight = Constants.SPRITE_DEFAULT_TILE_HEIGHT, bool flipX = Constants.SPRITE_DEFAULT_FLIP_X, bool flipY = Constants.SPRITE_DEFAULT_FLIP_Y)
         {
             this.spriteId = spriteId;
             this.drawX = drawX;
@@ -50,7 +50,7 @@ namespace Meldator.NeoRetroBox
         {
             // High compression drops tile size and flip, so it is only legal when they equal the
             // defaults that Deserialize restores for High.
-            bool calcDataFitsInHighCompression = (tileWidth == 1 && tileHeight == 1);
+            bool calcDataFitsInHighCompression = (tileWidth == Constants.SPRITE_DEFAULT_TILE_WIDTH && tileHeight == Constants.SPRITE_DEFAULT_TILE_HEIGHT);
             bool isDrawFlippedFitsInHighCompression = (!flipX && !flipY);
             bool spriteIdFitsInSingleByte = (spriteId <= byte.MaxValue);
 
@@ -119,10 +119,10 @@ namespace Meldator.NeoRetroBox
                         spriteId = bytes[readIndex++];
                         drawX = bytes[readIndex++];
                         drawY = bytes[readIndex++];
-                        tileWidth = 1;
-                        tileHeight = 1;
-                        flipX = false;
-                        flipY = false;
+                        tileWidth = Constants.SPRITE_DEFAULT_TILE_WIDTH;
+                        tileHeight = Constants.SPRITE_DEFAULT_TILE_HEIGHT;
+                        flipX = Constants.SPRITE_DEFAULT_FLIP_X;
+                        flipY = Constants.SPRITE_DEFAULT_FLIP_Y;
                     }
                     break;
 

@@ -20,7 +20,7 @@ namespace Meldator.NeoRetroBox
             get { return InstructionType.DrawSpriteWithOutline; }
         }
 
-        public void SetValues(ushort spriteId, byte drawX, byte drawY, byte outlineColor, byte tileWidth = 1, byte tileHeight = 1, bool flipX = false, bool flipY = false)
+        public void SetValues(ushort spriteId, byte drawX, byte drawY, byte outlineColor, byte tileWidth = Constants.SPRITE_DEFAULT_TILE_WIDTH, byte tileHeight = Constants.SPRITE_DEFAULT_TILE_HEIGHT, bool flipX = Constants.SPRITE_DEFAULT_FLIP_X, bool flipY = Constants.SPRITE_DEFAULT_FLIP_Y)
         {
             this.spriteId = spriteId;
             this.outlineColor = outlineColor;
@@ -62,7 +62,7 @@ namespace Meldator.NeoRetroBox
         /// </summary>
         public override int Serialize(byte[] bytes, ref int writeIndex)
         {
-            bool calcDataFitsInHighCompression = (tileWidth == 1 && tileHeight == 1);
+            bool calcDataFitsInHighCompression = (tileWidth == Constants.SPRITE_DEFAULT_TILE_WIDTH && tileHeight == Constants.SPRITE_DEFAULT_TILE_HEIGHT);
             bool isDrawFlippedFitsInHighCompression = (!flipX && !flipY);
 
             // High is used only for the default tile size, no flip and an id of at most 255.
@@ -123,10 +123,10 @@ namespace Meldator.NeoRetroBox
                         drawX = bytes[readIndex++];
                         drawY = bytes[readIndex++];
                         outlineColor = bytes[readIndex++];
-                        tileWidth = 1;
-                        tileHeight = 1;
-                        flipX = false;
-                        flipY = false;
+                        tileWidth = Constants.SPRITE_DEFAULT_TILE_WIDTH;
+                        tileHeight = Constants.SPRITE_DEFAULT_TILE_HEIGHT;
+                        flipX = Constants.SPRITE_DEFAULT_FLIP_X;
+                        flipY = Constants.SPRITE_DEFAULT_FLIP_Y;
                     }
                     break;
 
@@ -136,8 +136,8 @@ namespace Meldator.NeoRetroBox
                         drawX = bytes[readIndex++];
                         drawY = bytes[readIndex++];
                         outlineColor = bytes[readIndex++];
-                        tileWidth = 1;
-                        tileHeight = 1;
+                        tileWidth = Constants.SPRITE_DEFAULT_TILE_WIDTH;
+                        tileHeight = Constants.SPRITE_DEFAULT_TILE_HEIGHT;
                         InstructionUtil.UnpackBools(bytes[readIndex++], out flipX, out flipY);
                     }
                     break;
@@ -150,8 +150,8 @@ namespace Meldator.NeoRetroBox
                         outlineColor = bytes[readIndex++];
                         tileWidth = bytes[readIndex++];
                         tileHeight = bytes[readIndex++];
-                        flipX = false;
-                        flipY = false;
+                        flipX = Constants.SPRITE_DEFAULT_FLIP_X;
+                        flipY = Constants.SPRITE_DEFAULT_FLIP_Y;
                     }
                     break;
 

@@ -41,7 +41,7 @@ namespace Meldator.NeoRetroBox
     /// Asset holding one font.
     /// </summary>
     [CreateAssetMenu(fileName = "New Font Data",
-                     menuName = "Meldator/NeoRetroBox/Font Data")]
+                     menuName = Constants.SCRIPTABLEOBJECT_LOCATION + "Font Data")]
     public class FontDataObject : ScriptableObject
     {
         public FontData fontData;

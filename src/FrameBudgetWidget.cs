@@ -28,13 +28,13 @@ namespace Meldator.NeoRetroBox
 
     private GUIStyle boldLabel;
     /// <summary>
-    /// Thresholds are fractions of MAX_BYTE_COUNT: 272 is 80%, 170 is 50%, 85 is 25% and 42.5 is
-    /// 12.5%, which rounds to 42. They must stay in ascending order for the colour chain below.
+    /// Thresholds are fractions of MAX_BYTE_COUNT: 80% is 272, 50% is 170, 25% is 85 and 12.5% is
+    /// 42.5, which rounds to 42. They must stay in ascending order for the colour chain below.
     /// </summary>
-    private readonly int VERY_HIGH_BYTE_COUNT = Mathf.RoundToInt(272);
-    private readonly int HIGH_BYTE_COUNT = Mathf.RoundToInt(170);
-    private readonly int MID_BYTE_COUNT = Mathf.RoundToInt(85);
-    private readonly int LOW_BYTE_COUNT = Mathf.RoundToInt(42.5f);
+    private readonly int VERY_HIGH_BYTE_COUNT = Mathf.RoundToInt(MAX_BYTE_COUNT * 0.8f);
+    private readonly int HIGH_BYTE_COUNT = Mathf.RoundToInt(MAX_BYTE_COUNT * 0.5f);
+    private readonly int MID_BYTE_COUNT = Mathf.RoundToInt(MAX_BYTE_COUNT * 0.25f);
+    private readonly int LOW_BYTE_COUNT = Mathf.RoundToInt(MAX_BYTE_COUNT * 0.125f);
 
     private const int GUI_PADDING = 4;
     private const int MAX_BYTE_COUNT = 340;

@@ -30,7 +30,7 @@ namespace Meldator.NeoRetroBox
 		/// </summary>
 		const int BATCH_COORD_ARRAY_COUNT = 255;
 
-		const int MAX_CUSTOM_INSTRUCTION_COUNT = 8;
+		const int MAX_CUSTOM_INSTRUCTION_COUNT = InstructionTypeUtil.CUSTOM_COUNT;
 
 		internal List<Instruction> instructions;
 

@@ -92,7 +92,7 @@ namespace Meldator.NeoRetroBox
         /// <param name="drawY"></param>
         protected void Spr(int spriteId, float drawX, float drawY, bool flipX = false, bool flipY = false)
         {
-           this.Spr(spriteId, drawX, drawY, 1, 1, flipX, flipY);
+           this.Spr(spriteId, drawX, drawY, Constants.SPRITE_DEFAULT_TILE_WIDTH, Constants.SPRITE_DEFAULT_TILE_HEIGHT, flipX, flipY);
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace Meldator.NeoRetroBox
         /// <param name="spriteId"></param>
         /// <param name="width"></param>
         /// <param name="height"></param>
-        protected void BatchCollectAndExecuteSpr(int spriteId, int width = 1, int height = 1, bool flipX = false, bool flipY = false)
+        protected void BatchCollectAndExecuteSpr(int spriteId, int width = Constants.SPRITE_DEFAULT_TILE_WIDTH, int height = Constants.SPRITE_DEFAULT_TILE_HEIGHT, bool flipX = false, bool flipY = false)
         {
             // Width and height are cast to byte, so values above 255 wrap.
             this.frameBuffer.BatchCollectAndExecuteDrawSprite((ushort)spriteId, (byte)width, (byte)height, flipX, flipY);
@@ -145,7 +145,7 @@ namespace Meldator.NeoRetroBox
         
         protected void SprO(int spriteId, float drawX, float drawY, byte outlineColor = 0, bool flipX = false, bool flipY = false)
         {
-            SprO(spriteId, drawX, drawY, outlineColor, 1, 1, flipX, flipY);
+            SprO(spriteId, drawX, drawY, outlineColor, Constants.SPRITE_DEFAULT_TILE_WIDTH, Constants.SPRITE_DEFAULT_TILE_HEIGHT, flipX, flipY);
         }
 
         protected void SprO(int spriteId, float drawX, float drawY, byte outlineColor, int width, int height, bool flipX = false, bool flipY = false)
@@ -379,7 +379,7 @@ namespace Meldator.NeoRetroBox
                         endDrawingYIndex = tileY;
 
                     int mapSpriteId = MGet(tileX, tileY);
-                    if ( mapSpriteId > 0 )
+                    if ( mapSpriteId > Constants.NO_MAP_TILE )
                     {
                         // Ids are stored as bytes, so anything above 255 is rejected rather than
                         // silently wrapped.
@@ -393,7 +393,7 @@ namespace Meldator.NeoRetroBox
                     else
                     {
                         // Empty map data fills with sprite zero (unset tiles in the map data record will always be zero)
-                        mapSpriteIds[spriteIdCount++] = 0;
+                        mapSpriteIds[spriteIdCount++] = Constants.NO_MAP_TILE;
                     }
                 }
             }

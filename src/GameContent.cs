@@ -7,7 +7,7 @@ namespace Meldator.NeoRetroBox
     /// Asset holding a game's fixed settings and content.
     /// </summary>
     [CreateAssetMenu(fileName = "New Game Content",
-                     menuName = "Meldator/NeoRetroBox/Game Content")]
+                     menuName = Constants.SCRIPTABLEOBJECT_LOCATION + "Game Content")]
     public class GameContent : ScriptableObject, IFontDataSource
     {
         public byte resolutionWidth = 128;
@@ -53,9 +53,9 @@ namespace Meldator.NeoRetroBox
 
         protected virtual void OnValidate()
         {
-            // Clamps the resolution to at most 240
-            if (this.resolutionWidth > 240) this.resolutionWidth = 240;
-            if (this.resolutionHeight > 240) this.resolutionHeight = 240;
+            // Clamps the resolution to at most MAX_RESOLUTION
+            if (this.resolutionWidth > Constants.MAX_RESOLUTION) this.resolutionWidth = Constants.MAX_RESOLUTION;
+            if (this.resolutionHeight > Constants.MAX_RESOLUTION) this.resolutionHeight = Constants.MAX_RESOLUTION;
         }
     }
 }

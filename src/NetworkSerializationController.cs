@@ -52,7 +52,7 @@ namespace Meldator.NeoRetroBox
             bufferArrays = new ReusableByteArray[Constants.MAX_FRAMEBUFFER_SEND_COUNT];
             for (int i = 0; i < bufferArrays.Length; i++)
             {
-                bufferArrays[i] = new ReusableByteArray(4096);
+                bufferArrays[i] = new ReusableByteArray(Constants.MAX_FRAMEBUFFER_BYTES);
             }
         }
 

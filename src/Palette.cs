@@ -6,7 +6,7 @@ namespace Meldator.NeoRetroBox
     /// Asset holding a game's colours; drawing refers to them by index.
     /// </summary>
     [CreateAssetMenu(fileName = "New Palette",
-                     menuName = "Meldator/NeoRetroBox/Palette")]
+                     menuName = Constants.SCRIPTABLEOBJECT_LOCATION + "Palette")]
     public class Palette : ScriptableObject, IDrawData
     {
         public Color32[] colors;

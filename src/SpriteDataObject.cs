@@ -25,7 +25,7 @@ namespace Meldator.NeoRetroBox
     /// Asset holding a game's sprite sheet.
     /// </summary>
     [CreateAssetMenu(fileName = "New Sprite Data",
-                     menuName = "Meldator/NeoRetroBox/Sprite Data")]
+                     menuName = Constants.SCRIPTABLEOBJECT_LOCATION + "Sprite Data")]
     public class SpriteDataObject : ScriptableObject
     {
         public SpriteData spriteData;
