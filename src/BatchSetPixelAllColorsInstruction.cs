@@ -38,7 +38,7 @@ namespace Meldator.NeoRetroBox
     public override int Serialize(byte[] bytes, ref int writeIndex)
     {
       bytes[writeIndex++] = InstructionUtil.PackTypeAndCompression(InstructionType.BatchSetPixelAllColors, InstructionCompression.None);
-      InstructionUtil.PackUShortInArray((ushort)numberOfPixels, bytes, ref writeIndex);
+      InstructionUtil.PackUShortInArray(numberOfPixels, bytes, ref writeIndex);
 
       Array.Copy(this.drawCoordAndColorSets, 0, bytes, writeIndex, numberOfPixels * 3);
       writeIndex += numberOfPixels * 3;

@@ -42,7 +42,7 @@ namespace Meldator.NeoRetroBox
         public static ulong PopUInt64(ref ulong packed, byte bits)
         {
             var mask = bits >= 64 ? ulong.MaxValue : ((ulong)1 << bits) - 1;
-            var masked = (ulong)packed & mask;
+            var masked = packed & mask;
             packed = bits >= 64 ? 0 : packed >> bits;
             return masked;
         }
@@ -69,65 +69,65 @@ namespace Meldator.NeoRetroBox
         /// </summary>
         public static void GetBytes(ulong packedData, out byte byte0, out byte byte1)
         {
-            byte0 = (byte)(((ulong)packedData >> (8 * 0)) & 0xff);
-            byte1 = (byte)(((ulong)packedData >> (8 * 1)) & 0xff);
+            byte0 = (byte)((packedData >> (8 * 0)) & 0xff);
+            byte1 = (byte)((packedData >> (8 * 1)) & 0xff);
         }
 
         public static void GetBytes(ulong packedData, out byte byte0, out byte byte1, out byte byte2)
         {
-            byte0 = (byte)(((ulong)packedData >> (8 * 0)) & 0xff);
-            byte1 = (byte)(((ulong)packedData >> (8 * 1)) & 0xff);
-            byte2 = (byte)(((ulong)packedData >> (8 * 2)) & 0xff);
+            byte0 = (byte)((packedData >> (8 * 0)) & 0xff);
+            byte1 = (byte)((packedData >> (8 * 1)) & 0xff);
+            byte2 = (byte)((packedData >> (8 * 2)) & 0xff);
         }
 
         public static void GetBytes(ulong packedData, out byte byte0, out byte byte1, out byte byte2, out byte byte3)
         {
-            byte0 = (byte)(((ulong)packedData >> (8 * 0)) & 0xff);
-            byte1 = (byte)(((ulong)packedData >> (8 * 1)) & 0xff);
-            byte2 = (byte)(((ulong)packedData >> (8 * 2)) & 0xff);
-            byte3 = (byte)(((ulong)packedData >> (8 * 3)) & 0xff);
+            byte0 = (byte)((packedData >> (8 * 0)) & 0xff);
+            byte1 = (byte)((packedData >> (8 * 1)) & 0xff);
+            byte2 = (byte)((packedData >> (8 * 2)) & 0xff);
+            byte3 = (byte)((packedData >> (8 * 3)) & 0xff);
         }
 
         public static void GetBytes(ulong packedData, out byte byte0, out byte byte1, out byte byte2, out byte byte3, out byte byte4)
         {
-            byte0 = (byte)(((ulong)packedData >> (8 * 0)) & 0xff);
-            byte1 = (byte)(((ulong)packedData >> (8 * 1)) & 0xff);
-            byte2 = (byte)(((ulong)packedData >> (8 * 2)) & 0xff);
-            byte3 = (byte)(((ulong)packedData >> (8 * 3)) & 0xff);
-            byte4 = (byte)(((ulong)packedData >> (8 * 4)) & 0xff);
+            byte0 = (byte)((packedData >> (8 * 0)) & 0xff);
+            byte1 = (byte)((packedData >> (8 * 1)) & 0xff);
+            byte2 = (byte)((packedData >> (8 * 2)) & 0xff);
+            byte3 = (byte)((packedData >> (8 * 3)) & 0xff);
+            byte4 = (byte)((packedData >> (8 * 4)) & 0xff);
         }
 
         public static void GetBytes(ulong packedData, out byte byte0, out byte byte1, out byte byte2, out byte byte3, out byte byte4, out byte byte5)
         {
-            byte0 = (byte)(((ulong)packedData >> (8 * 0)) & 0xff);
-            byte1 = (byte)(((ulong)packedData >> (8 * 1)) & 0xff);
-            byte2 = (byte)(((ulong)packedData >> (8 * 2)) & 0xff);
-            byte3 = (byte)(((ulong)packedData >> (8 * 3)) & 0xff);
-            byte4 = (byte)(((ulong)packedData >> (8 * 4)) & 0xff);
-            byte5 = (byte)(((ulong)packedData >> (8 * 5)) & 0xff);
+            byte0 = (byte)((packedData >> (8 * 0)) & 0xff);
+            byte1 = (byte)((packedData >> (8 * 1)) & 0xff);
+            byte2 = (byte)((packedData >> (8 * 2)) & 0xff);
+            byte3 = (byte)((packedData >> (8 * 3)) & 0xff);
+            byte4 = (byte)((packedData >> (8 * 4)) & 0xff);
+            byte5 = (byte)((packedData >> (8 * 5)) & 0xff);
         }
 
         public static void GetBytes(ulong packedData, out byte byte0, out byte byte1, out byte byte2, out byte byte3, out byte byte4, out byte byte5, out byte byte6)
         {
-            byte0 = (byte)(((ulong)packedData >> (8 * 0)) & 0xff);
-            byte1 = (byte)(((ulong)packedData >> (8 * 1)) & 0xff);
-            byte2 = (byte)(((ulong)packedData >> (8 * 2)) & 0xff);
-            byte3 = (byte)(((ulong)packedData >> (8 * 3)) & 0xff);
-            byte4 = (byte)(((ulong)packedData >> (8 * 4)) & 0xff);
-            byte5 = (byte)(((ulong)packedData >> (8 * 5)) & 0xff);
-            byte6 = (byte)(((ulong)packedData >> (8 * 6)) & 0xff);
+            byte0 = (byte)((packedData >> (8 * 0)) & 0xff);
+            byte1 = (byte)((packedData >> (8 * 1)) & 0xff);
+            byte2 = (byte)((packedData >> (8 * 2)) & 0xff);
+            byte3 = (byte)((packedData >> (8 * 3)) & 0xff);
+            byte4 = (byte)((packedData >> (8 * 4)) & 0xff);
+            byte5 = (byte)((packedData >> (8 * 5)) & 0xff);
+            byte6 = (byte)((packedData >> (8 * 6)) & 0xff);
         }
 
         public static void GetBytes(ulong packedData, out byte byte0, out byte byte1, out byte byte2, out byte byte3, out byte byte4, out byte byte5, out byte byte6, out byte byte7)
         {
-            byte0 = (byte)(((ulong)packedData >> (8 * 0)) & 0xff);
-            byte1 = (byte)(((ulong)packedData >> (8 * 1)) & 0xff);
-            byte2 = (byte)(((ulong)packedData >> (8 * 2)) & 0xff);
-            byte3 = (byte)(((ulong)packedData >> (8 * 3)) & 0xff);
-            byte4 = (byte)(((ulong)packedData >> (8 * 4)) & 0xff);
-            byte5 = (byte)(((ulong)packedData >> (8 * 5)) & 0xff);
-            byte6 = (byte)(((ulong)packedData >> (8 * 6)) & 0xff);
-            byte7 = (byte)(((ulong)packedData >> (8 * 7)) & 0xff);
+            byte0 = (byte)((packedData >> (8 * 0)) & 0xff);
+            byte1 = (byte)((packedData >> (8 * 1)) & 0xff);
+            byte2 = (byte)((packedData >> (8 * 2)) & 0xff);
+            byte3 = (byte)((packedData >> (8 * 3)) & 0xff);
+            byte4 = (byte)((packedData >> (8 * 4)) & 0xff);
+            byte5 = (byte)((packedData >> (8 * 5)) & 0xff);
+            byte6 = (byte)((packedData >> (8 * 6)) & 0xff);
+            byte7 = (byte)((packedData >> (8 * 7)) & 0xff);
         }
 
         /// <summary>

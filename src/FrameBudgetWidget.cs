@@ -195,7 +195,7 @@ namespace Meldator.NeoRetroBox
         InstructionUtil.UnpackTypeAndCompression(serializationDump[0], out instrType, out compression);
 
         GUILayout.Label($"{currentSelectedInstruction} / {maxSelectable} - ByteCost:{bytes} Compression:{compression}");
-        GUILayout.Label($"{i.ToString()}");
+        GUILayout.Label(i.ToString());
       }
 
       gameData.debugOverride = debugOverrideActive;

@@ -38,12 +38,12 @@ namespace Meldator.NeoRetroBox
 
             // Point filtering with no mipmaps keeps pixels crisp; the second texture is the
             // filtered option.
-            this.screenTexture = new Texture2D((int)this.content.resolutionWidth, (int)this.content.resolutionHeight, TextureFormat.RGB24, false);
+            this.screenTexture = new Texture2D(this.content.resolutionWidth, this.content.resolutionHeight, TextureFormat.RGB24, false);
             this.screenTexture.mipMapBias = 0;
             this.screenTexture.filterMode = FilterMode.Point;
             this.screenTexture.wrapMode = TextureWrapMode.Clamp;
 
-            this.filteredScreenTexture = new Texture2D((int)this.content.resolutionWidth, (int)this.content.resolutionHeight, TextureFormat.RGB24, true);
+            this.filteredScreenTexture = new Texture2D(this.content.resolutionWidth, this.content.resolutionHeight, TextureFormat.RGB24, true);
             this.filteredScreenTexture.mipMapBias = 0;
             this.filteredScreenTexture.filterMode = cameraSupportsFullscaleMipMapsForTexture ? FilterMode.Point : FilterMode.Bilinear;
             this.filteredScreenTexture.wrapMode = TextureWrapMode.Clamp;

@@ -28,8 +28,8 @@ namespace Meldator.NeoRetroBox
 
         public static void UnpackTypeAndCompression(byte input, out InstructionType type, out InstructionCompression compression)
         {
-            compression = (InstructionCompression)(byte)(input >> INSTRUCTION_TYPE_BIT_COUNT);
-            type = (InstructionType)(byte)(input & 0b00111111);
+            compression = (InstructionCompression)(input >> INSTRUCTION_TYPE_BIT_COUNT);
+            type = (InstructionType)(input & 0b00111111);
         }
 
         /// <summary>
@@ -51,8 +51,7 @@ namespace Meldator.NeoRetroBox
 
         public static ushort UnpackUShort(byte byte0, byte byte1)
         {
-            ushort value = (ushort)((byte0 << 8) | (byte1 << 0));
-            return value;
+            return (ushort)((byte0 << 8) | (byte1 << 0));
         }
 
         public static ushort UnpackUShortFromArray(byte[] bytes, ref int readIndex)

@@ -24,7 +24,7 @@ namespace Meldator.NeoRetroBox
 
         public static byte ClampToByte(int v)
         {
-            return (byte)Mathf.Clamp(Mathf.RoundToInt(v), 0, 255);
+            return (byte)Mathf.Clamp(v, 0, 255);
         }
 
         public static byte ClampToByte(float v)

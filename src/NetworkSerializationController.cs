@@ -66,8 +66,7 @@ namespace Meldator.NeoRetroBox
                 return;
             }
 
-            NetworkSyncMethod syncMethod = networkData.SyncMethod;
-            switch (syncMethod)
+            switch (networkData.SyncMethod)
             {
                 case NetworkSyncMethod.Performance:
                 {

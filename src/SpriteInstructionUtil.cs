@@ -15,8 +15,7 @@ namespace Meldator.NeoRetroBox
         /// </summary>
         public static int GetSpriteParametersHashCode (ushort spriteId, byte tileWidth, byte tileHeight, bool flipX, bool flipY)
         {
-            ushort spriteHashForParams = PackSpriteParametersIntoUShort(tileWidth, tileHeight, flipX, flipY);
-            return spriteId << 16 | spriteHashForParams;
+            return spriteId << 16 | PackSpriteParametersIntoUShort(tileWidth, tileHeight, flipX, flipY);
         }
 
         public static ushort GetSpriteIdFromHashCode(int hashCode)
@@ -49,12 +48,10 @@ namespace Meldator.NeoRetroBox
 
             // Layout is width in bits 7-5, height in bits 4-2, flipX in bit 1, flipY in bit 0;
             // e.g. 2x1 with flipX gives 0b01000110.
-            byte value = (byte)(((0b111 & tileWidth) << 5) |
-                                ((0b111 & tileHeight) << 2) |
-                                (flipX ? (1 << 1) : 0) |
-                                (flipY ? (1 << 0) : 0));
-
-            return value;
+            return (byte)(((0b111 & tileWidth) << 5) |
+                          ((0b111 & tileHeight) << 2) |
+                          (flipX ? (1 << 1) : 0) |
+                          (flipY ? (1 << 0) : 0));
         }
 
         /// <summary>
@@ -73,12 +70,10 @@ namespace Meldator.NeoRetroBox
             }
 
             // Layout is width in bits 15-9, height in bits 8-2, flipX in bit 1, flipY in bit 0.
-            ushort value = (ushort)(((0b1111111 & tileWidth) << 9) |
-                                    ((0b1111111 & tileHeight) << 2) |
-                                    (flipX ? (1 << 1) : 0) |
-                                    (flipY ? (1 << 0) : 0));
-
-            return value;
+            return (ushort)(((0b1111111 & tileWidth) << 9) |
+                            ((0b1111111 & tileHeight) << 2) |
+                            (flipX ? (1 << 1) : 0) |
+                            (flipY ? (1 << 0) : 0));
         }
 
         public static void UnpackSpriteParametersFromByte(byte value, out byte tileWidth, out byte tileHeight, out bool flipX, out bool flipY)

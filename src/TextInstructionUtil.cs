@@ -42,7 +42,7 @@ namespace Meldator.NeoRetroBox
 
             foreach(char c in text)
             {
-                int charInt = (int)c;
+                int charInt = c;
                 // Only codes 0-255 fit in one byte; other characters are logged and written as a
                 // space, keeping the byte count equal to the length.
                 if (charInt < 0 || charInt > 255)
@@ -59,7 +59,7 @@ namespace Meldator.NeoRetroBox
 
         public static string Deserialize(byte[] bytes, ref int readIndex)
         {
-            byte length = (byte)bytes[readIndex++];
+            byte length = bytes[readIndex++];
 
             StringBuilder builder = new StringBuilder();
             for (int i = 0; i < length; i++)
