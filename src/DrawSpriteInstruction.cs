@@ -50,11 +50,11 @@ namespace Meldator.NeoRetroBox
         {
             // High compression drops tile size and flip, so it is only legal when they equal the
             // defaults that Deserialize restores for High.
-            bool calcDataFitsInHighCompression = (tileWidth == Constants.SPRITE_DEFAULT_TILE_WIDTH && tileHeight == Constants.SPRITE_DEFAULT_TILE_HEIGHT);
+            bool tileSizeFitsInHighCompression = (tileWidth == Constants.SPRITE_DEFAULT_TILE_WIDTH && tileHeight == Constants.SPRITE_DEFAULT_TILE_HEIGHT);
             bool isDrawFlippedFitsInHighCompression = (!flipX && !flipY);
             bool spriteIdFitsInSingleByte = (spriteId <= byte.MaxValue);
 
-            if (calcDataFitsInHighCompression && isDrawFlippedFitsInHighCompression && spriteIdFitsInSingleByte)
+            if (tileSizeFitsInHighCompression && isDrawFlippedFitsInHighCompression && spriteIdFitsInSingleByte)
             {
                 bytes[writeIndex++] = InstructionUtil.PackTypeAndCompression(Type, InstructionCompression.High);
                 // The branch condition already limits spriteId to 0..255, so clamping does not
@@ -70,9 +70,9 @@ namespace Meldator.NeoRetroBox
                 // Medium and Low share one packed parameter byte and differ only in whether
                 // spriteId takes one byte or two. For example, id 300 with a 2x2 tile takes 6
                 // bytes under Low.
-                bool calcDataFitsIntoAByte = SpriteInstructionUtil.CanPackParametersIntoByte(tileWidth, tileHeight);
+                bool tileParametersFitIntoAByte = SpriteInstructionUtil.CanPackParametersIntoByte(tileWidth, tileHeight);
 
-                if (calcDataFitsIntoAByte && spriteIdFitsInSingleByte)
+                if (tileParametersFitIntoAByte && spriteIdFitsInSingleByte)
                 {
                     bytes[writeIndex++] = InstructionUtil.PackTypeAndCompression(Type, InstructionCompression.Medium);
                     bytes[writeIndex++] = MathUtil.ClampToByte(spriteId);
@@ -82,7 +82,7 @@ namespace Meldator.NeoRetroBox
 
                     return 5;
                 }
-                else if (calcDataFitsIntoAByte)
+                else if (tileParametersFitIntoAByte)
                 {
                     bytes[writeIndex++] = InstructionUtil.PackTypeAndCompression(Type, InstructionCompression.Low);
                     InstructionUtil.PackUShortInArray(spriteId, bytes, ref writeIndex);
@@ -167,14 +167,14 @@ namespace Meldator.NeoRetroBox
 
             // Type equality guarantees the cast succeeds. The double cast is needed because a
             // generic parameter cannot be cast directly to a class type.
-            DrawSpriteInstruction otherBackBufferInstruction = (DrawSpriteInstruction)(object)otherInstruction;
-            return (spriteId == otherBackBufferInstruction.spriteId)
-                   && (drawX == otherBackBufferInstruction.drawX)
-                   && (drawY == otherBackBufferInstruction.drawY)
-                   && (tileWidth == otherBackBufferInstruction.tileWidth)
-                   && (tileHeight == otherBackBufferInstruction.tileHeight)
-                   && (flipX == otherBackBufferInstruction.flipX)
-                   && (flipY == otherBackBufferInstruction.flipY);
+            DrawSpriteInstruction typedInstruction = (DrawSpriteInstruction)(object)otherInstruction;
+            return (spriteId == typedInstruction.spriteId)
+                   && (drawX == typedInstruction.drawX)
+                   && (drawY == typedInstruction.drawY)
+                   && (tileWidth == typedInstruction.tileWidth)
+                   && (tileHeight == typedInstruction.tileHeight)
+                   && (flipX == typedInstruction.flipX)
+                   && (flipY == typedInstruction.flipY);
         }
 
         /// <summary>

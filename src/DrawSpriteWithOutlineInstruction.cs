@@ -45,15 +45,15 @@ namespace Meldator.NeoRetroBox
                 return false;
             }
 
-            var otherDefineInstruction = (DrawSpriteWithOutlineInstruction)(object)otherInstruction;
-            return (spriteId == otherDefineInstruction.spriteId)
-                   && (drawX == otherDefineInstruction.drawX)
-                   && (drawY == otherDefineInstruction.drawY)
-                   && (tileWidth == otherDefineInstruction.tileWidth)
-                   && (tileHeight == otherDefineInstruction.tileHeight)
-                   && (flipX == otherDefineInstruction.flipX)
-                   && (flipY == otherDefineInstruction.flipY)
-                   && (outlineColor == otherDefineInstruction.outlineColor);
+            var typedInstruction = (DrawSpriteWithOutlineInstruction)(object)otherInstruction;
+            return (spriteId == typedInstruction.spriteId)
+                   && (drawX == typedInstruction.drawX)
+                   && (drawY == typedInstruction.drawY)
+                   && (tileWidth == typedInstruction.tileWidth)
+                   && (tileHeight == typedInstruction.tileHeight)
+                   && (flipX == typedInstruction.flipX)
+                   && (flipY == typedInstruction.flipY)
+                   && (outlineColor == typedInstruction.outlineColor);
         }
 
         /// <summary>
@@ -62,11 +62,11 @@ namespace Meldator.NeoRetroBox
         /// </summary>
         public override int Serialize(byte[] bytes, ref int writeIndex)
         {
-            bool calcDataFitsInHighCompression = (tileWidth == Constants.SPRITE_DEFAULT_TILE_WIDTH && tileHeight == Constants.SPRITE_DEFAULT_TILE_HEIGHT);
+            bool tileSizeFitsInHighCompression = (tileWidth == Constants.SPRITE_DEFAULT_TILE_WIDTH && tileHeight == Constants.SPRITE_DEFAULT_TILE_HEIGHT);
             bool isDrawFlippedFitsInHighCompression = (!flipX && !flipY);
 
             // High is used only for the default tile size, no flip and an id of at most 255.
-            if (calcDataFitsInHighCompression && isDrawFlippedFitsInHighCompression && (spriteId <= byte.MaxValue))
+            if (tileSizeFitsInHighCompression && isDrawFlippedFitsInHighCompression && (spriteId <= byte.MaxValue))
             {
                 bytes[writeIndex++] = InstructionUtil.PackTypeAndCompression(Type, InstructionCompression.High);
                 bytes[writeIndex++] = MathUtil.ClampToByte(spriteId);
@@ -75,7 +75,7 @@ namespace Meldator.NeoRetroBox
                 bytes[writeIndex++] = outlineColor;
                 return 5;
             }
-            else if (calcDataFitsInHighCompression)
+            else if (tileSizeFitsInHighCompression)
             {
                 bytes[writeIndex++] = InstructionUtil.PackTypeAndCompression(Type, InstructionCompression.Medium);
                 InstructionUtil.PackUShortInArray(spriteId, bytes, ref writeIndex);

@@ -184,18 +184,18 @@ namespace Meldator.NeoRetroBox
       if (debugOverrideActive && maxSelectable >= 0)
       {
         debugOverrideInstruction = GUILayout.HorizontalSlider(debugOverrideInstruction, 0, maxSelectable);
-        Instruction i = gameData.frameBuffer.instructions[currentSelectedInstruction];
+        Instruction selectedInstruction = gameData.frameBuffer.instructions[currentSelectedInstruction];
 
         int bytesWritten = 0;
-        var bytes = i.Serialize(serializationDump, ref bytesWritten);
+        var byteCost = selectedInstruction.Serialize(serializationDump, ref bytesWritten);
 
         InstructionType instrType;
         InstructionCompression compression;
         // Byte 0 holds the packed type and compression because serialization started at index 0.
         InstructionUtil.UnpackTypeAndCompression(serializationDump[0], out instrType, out compression);
 
-        GUILayout.Label($"{currentSelectedInstruction} / {maxSelectable} - ByteCost:{bytes} Compression:{compression}");
-        GUILayout.Label(i.ToString());
+        GUILayout.Label($"{currentSelectedInstruction} / {maxSelectable} - ByteCost:{byteCost} Compression:{compression}");
+        GUILayout.Label(selectedInstruction.ToString());
       }
 
       gameData.debugOverride = debugOverrideActive;
