@@ -1,7 +1,7 @@
 namespace Meldator.NeoRetroBox
 {
     /// <summary>
-    /// Records the largest value a field is expected to hold once serialized; nothing shown here
+    /// Records the largest value a field is expected to hold once serialized; nothing
     /// enforces it.
     /// </summary>
     [System.AttributeUsage(System.AttributeTargets.Field)]

@@ -16,7 +16,7 @@ namespace Meldator.NeoRetroBox
         [Tooltip("Performance: Low FPS, Low Bandwidth, Low Latency\nQuality: High FPS, High Bandwidth, More Latency\nBandwidth Throttled: Variable FPS, Capped Bandwidth, Variable Latency")]
         public NetworkSyncMethod syncMethod;
         /// <summary>
-        /// Exposed through INetworkData.SendRateLimit; nothing shown here reads it.
+        /// Seconds between sends, read by NetworkCommunicationController.CanSend.
         /// </summary>
         public float sendRateLimit;
         public bool logMessages = false;

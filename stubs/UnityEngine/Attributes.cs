@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's inspector and asset attributes, and its UnityEngine.Assertions
-// namespace; they only mark code for the editor, which does not run here.
+// Stand-in for the Unity engine's inspector and asset attributes; they only mark code for the
+// editor, which does not run here.
 using System;
 
 namespace UnityEngine
@@ -25,12 +25,5 @@ namespace UnityEngine
     {
         public string fileName { get; set; }
         public string menuName { get; set; }
-    }
-}
-
-namespace UnityEngine.Assertions
-{
-    public static class Assert
-    {
     }
 }
