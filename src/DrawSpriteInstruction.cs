@@ -26,7 +26,7 @@ namespace Meldator.NeoRetroBox
             get { return InstructionType.DrawSprite; }
         }
 
-        public void SetValues(ushort spriteId, byte drawX, byte drawY, byte tileWidth = Constants.SPRITE_DEFAULT_TILE_WIDTH, byte tileHeight = Constants.SPRITE_DEFAULT_TILE_HEIGHT, bool flipX = Constants.SPRITE_DEFAULT_FLIP_X, bool flipY = Constants.SPRITE_DEFAULT_FLIP_Y)
+        public void SetValues(ushort spriteId, byte drawX, byte drawY, byte tileWidth = Constants.SPRITE_DEFAULT_TILE_WIDTH, byte tileHeight = Constants.SPRITE_DEFAULT_TILE_HEIGHT, bool flipX = false, bool flipY = false)
         {
             this.spriteId = spriteId;
             this.drawX = drawX;
@@ -121,8 +121,8 @@ namespace Meldator.NeoRetroBox
                         drawY = bytes[readIndex++];
                         tileWidth = Constants.SPRITE_DEFAULT_TILE_WIDTH;
                         tileHeight = Constants.SPRITE_DEFAULT_TILE_HEIGHT;
-                        flipX = Constants.SPRITE_DEFAULT_FLIP_X;
-                        flipY = Constants.SPRITE_DEFAULT_FLIP_Y;
+                        flipX = false;
+                        flipY = false;
                     }
                     break;
 

@@ -20,7 +20,7 @@ namespace Meldator.NeoRetroBox
             get { return InstructionType.DrawSpriteWithOutline; }
         }
 
-        public void SetValues(ushort spriteId, byte drawX, byte drawY, byte outlineColor, byte tileWidth = Constants.SPRITE_DEFAULT_TILE_WIDTH, byte tileHeight = Constants.SPRITE_DEFAULT_TILE_HEIGHT, bool flipX = Constants.SPRITE_DEFAULT_FLIP_X, bool flipY = Constants.SPRITE_DEFAULT_FLIP_Y)
+        public void SetValues(ushort spriteId, byte drawX, byte drawY, byte outlineColor, byte tileWidth = Constants.SPRITE_DEFAULT_TILE_WIDTH, byte tileHeight = Constants.SPRITE_DEFAULT_TILE_HEIGHT, bool flipX = false, bool flipY = false)
         {
             this.spriteId = spriteId;
             this.outlineColor = outlineColor;
@@ -125,8 +125,8 @@ namespace Meldator.NeoRetroBox
                         outlineColor = bytes[readIndex++];
                         tileWidth = Constants.SPRITE_DEFAULT_TILE_WIDTH;
                         tileHeight = Constants.SPRITE_DEFAULT_TILE_HEIGHT;
-                        flipX = Constants.SPRITE_DEFAULT_FLIP_X;
-                        flipY = Constants.SPRITE_DEFAULT_FLIP_Y;
+                        flipX = false;
+                        flipY = false;
                     }
                     break;
 
@@ -150,8 +150,8 @@ namespace Meldator.NeoRetroBox
                         outlineColor = bytes[readIndex++];
                         tileWidth = bytes[readIndex++];
                         tileHeight = bytes[readIndex++];
-                        flipX = Constants.SPRITE_DEFAULT_FLIP_X;
-                        flipY = Constants.SPRITE_DEFAULT_FLIP_Y;
+                        flipX = false;
+                        flipY = false;
                     }
                     break;
 
